@@ -93,9 +93,10 @@ public class Analytiks: MonoBehaviour {
 			// The hash is the device id plus a fixed salt, sent alongside so the server can pair
 			// it with the uniqueid field.
 			string hash = Md5.Md5Sum(SystemInfo.deviceUniqueIdentifier+"HASH_SALT_PLACEHOLDER");
-			// The local offset as a TimeSpan string is cut to nine characters; a trailing '.'
-			// means the seconds part ended at eight, so it is trimmed again.
-			string timeZone = (DateTime.Now - DateTime.UtcNow).ToString().Substring(0, 9);
+			// The local offset as a TimeSpan string is padded with '.' and cut to nine characters; a
+			// trailing '.' means the seconds part ended at eight (a zero offset gives "00:00:00"), so
+			// it is trimmed again.
+			string timeZone = (DateTime.Now - DateTime.UtcNow).ToString().PadRight(9, '.').Substring(0, 9);
 			if (timeZone [8].ToString () == ".") {
 				timeZone = timeZone.Substring (0, 8);
 			}
@@ -154,7 +155,7 @@ public class Analytiks: MonoBehaviour {
 		// Date and time are later cut by position: date from characters 0 to 9 and time from 11 to
 		// 18, so the current culture must format dates that way or Substring can throw.
 		logDate = System.DateTime.Now.ToString();
-		timeZone = (System.DateTime.Now - System.DateTime.UtcNow).ToString().Substring(0,9);
+		timeZone = (System.DateTime.Now - System.DateTime.UtcNow).ToString().PadRight(9, '.').Substring(0,9);
 		if(timeZone[8].ToString() == "."){
 			timeZone = timeZone.Substring(0,8);
 		}

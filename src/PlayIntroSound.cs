@@ -175,7 +175,8 @@ public class PlayIntroSound : MonoBehaviour
 							} else {
 								int n = 9;
 								if(Application.platform == RuntimePlatform.WindowsPlayer) { n = 8;}
-								if(int.Parse(SystemInfo.operatingSystem.Substring(n, 2)) > 11 ) {
+								int osVersion;
+								if(int.TryParse(SystemInfo.operatingSystem.Substring(n, 2), out osVersion) && osVersion > 11 ) {
 									macAddress = new string[1];
 								} else {
 									macAddress = MacFinder.GetMacAddress();
