@@ -160,7 +160,7 @@ public class GameTests
         SetField("builtCount", 19);
         SetField("prevBuiltCount", 19);
         AlignAndRelease(Live().First());
-        Assert.Contains("/pppelmfhustyeurmnv/PPPCheck.php", WebStandIn.Log);
+        Assert.Contains("/pppelmfhustyeurmnv/PPPCheck.php", WebStandIn.LogHaving("PPPCheck"));
         Sim.Run("seconds 5");
         Assert.False(GameControl.gameOver);
         Assert.Equal(3, UIAbout.koins);

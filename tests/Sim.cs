@@ -26,6 +26,7 @@ public static class Sim
         }
         Environment.SetEnvironmentVariable("HOME", Home);
         Environment.SetEnvironmentVariable("WEB_STANDIN_URL", web ? WebStandIn.Url : null);
+        if (web) WebStandIn.ClearLog();
         PlayerLoop.Reset();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         UnityPurchasing.paid = false;
@@ -72,6 +73,13 @@ public static class WebStandIn
     public static string Url { get { if (url == null) Launch(); return url; } }
 
     public static string Log { get { lock (log) return string.Join("\n", log); } }
+    /// <summary>The log once it holds the text, or after 5 s: the stand-in prints on its own time.</summary>
+    public static string LogHaving(string text)
+    {
+        for (int i = 0; i < 50 && !Log.Contains(text); i++) System.Threading.Thread.Sleep(100);
+        return Log;
+    }
+
     public static void ClearLog() { lock (log) log.Clear(); }
 
     static void Launch()
