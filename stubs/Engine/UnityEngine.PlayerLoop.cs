@@ -44,6 +44,7 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static readonly List<(float due, Action answer)> later = new List<(float, Action)>();
         static bool loading;
         internal static string pendingScene;
         public static bool quitting { get; private set; }
@@ -62,7 +63,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in objects) go.destroyed = true;
-            objects.Clear(); destroyQueue.Clear(); coroutines.Clear();
+            objects.Clear(); destroyQueue.Clear(); coroutines.Clear(); later.Clear();
             pendingScene = null; quitting = false;
             Time.time = 0; Time.frameCount = 0;
             Input.Clear(); Application.Clear(); PlayerPrefs.Reload();
@@ -104,8 +105,12 @@ namespace UnityEngine
                 .SelectMany(go => go.components.OfType<MonoBehaviour>().ToList())
                 .Where(mb => !mb.destroyed && mb.enabled && mb.awoken).ToList();
 
+        /// <summary>Runs an outside service's answer at the start of the first frame after the delay.</summary>
+        internal static void Later(float seconds, Action answer) => later.Add((Time.time + seconds, answer));
+
         public static void Frame()
         {
+            foreach (var item in later.Where(l => l.due <= Time.time).ToList()) { later.Remove(item); item.answer(); }
             foreach (Rigidbody rb in objects.ToList().SelectMany(go => go.GetComponents<Rigidbody>())) rb.Step();
             foreach (MonoBehaviour mb in Live())
                 if (!mb.started && Alive(mb)) { mb.started = true; mb.Send("Start"); }

@@ -1,5 +1,6 @@
-// Stand-in for Unity's in-app purchasing service. The store answers unpaid: purchases fail and a
-// restore gives false. Only a test's own call sets UnityPurchasing.paid.
+// Stand-in for Unity's in-app purchasing service. The store answers unpaid: purchases fail at
+// once and a restore gives false. Only a test's own call sets UnityPurchasing.paid; a paid
+// purchase completes after a second.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,7 +97,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(string productId)
             {
                 Product p = products.WithID(productId);
-                if (p != null && paid) listener.ProcessPurchase(new PurchaseEventArgs(p));
+                if (p != null && paid) PlayerLoop.Later(1f, () => listener.ProcessPurchase(new PurchaseEventArgs(p)));
                 else listener.OnPurchaseFailed(p, p == null ? PurchaseFailureReason.Unknown : PurchaseFailureReason.PaymentDeclined);
             }
 
