@@ -91,7 +91,7 @@ public static class Scenes
         Make("LanguageManager").AddComponent<LanguageManager>();
         Make("Analytiks").AddComponent<Analytiks>();
         GameObject radio = Make("RadioStation");
-        radio.AddComponent<AudioSource>();
+        radio.AddComponent<AudioSource>().clip = Clip("blank", 0f);
         radio.AddComponent<RadioStation>();
 
         GameObject intro = Make("IntroSound");

@@ -34,6 +34,7 @@ public static class Sim
         UIAbout.koins = 0;
         UIAbout.iapReady = false;
         UIAbout.expiration = "";
+        Analytiks.session = 1;
         UISettings.defaultLanguage = 0;
         LanguageManager.loadedLang = -1;
         Scenes.appStore = store;
