@@ -59,6 +59,24 @@ public class GameTests
     }
 
     [Fact]
+    public void TheCameraFollowsTheArrowKeysAMouseDragTheWheelAndARightEdgeClick()
+    {
+        StartGame(11);
+        Sim.Run("keydown up", "seconds 2", "keyup up", "frames 1");
+        Assert.Equal(60f, Camera.main.transform.eulerAngles.x, 1);
+        Sim.Run("move 100 100", "frames 1", "mousedown 0", "frames 1", "move 200 100", "frames 1", "mouseup 0", "frames 1");
+        Assert.Equal(30f, Camera.main.transform.eulerAngles.y, 1);
+        float height = CameraControl.targetHeight;
+        Sim.Run("scroll 6", "frames 1");
+        Assert.Equal(height + 1f, CameraControl.targetHeight, 3);
+        Sim.Run("move 1200 360", "frames 1", "mousedown 0", "frames 1", "mouseup 0", "frames 1");
+        Assert.Equal(0f, CameraControl.targetHeight, 3);
+        Sim.Run("move 1200 720", "frames 1", "mousedown 0", "frames 1", "mouseup 0", "seconds 5");
+        Assert.Equal(20f, CameraControl.targetHeight);
+        Assert.True(Sim.Find<Transform>("CameraTarget").position.y > 19.5f);
+    }
+
+    [Fact]
     public void TheLevelTableFollowsTheScore()
     {
         StartGame(2);
