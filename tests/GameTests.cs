@@ -16,9 +16,11 @@ public class GameTests
         Figures.Where(f => f && f.activeSelf && f.name.Contains(kind) && !f.name.StartsWith("Bomb"));
 
     /// <summary>Starts a game (the splash passes by itself) with the settings given as saved ones.</summary>
-    static void StartGame(int seed, params (string key, int value)[] prefs)
+    static void StartGame(int seed, params (string key, int value)[] prefs) => StartGame(seed, false, prefs);
+
+    static void StartGame(int seed, bool web, params (string key, int value)[] prefs)
     {
-        Sim.Start();
+        Sim.Start(web: web);
         foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
         UnityEngine.Random.InitState(seed);
         Sim.Run("seconds 7.5");
@@ -32,6 +34,14 @@ public class GameTests
         float target = (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI);
         float turn = ((target - Camera.main.transform.eulerAngles.y) % 360 + 360) % 360;
         Sim.Run("keydown left", "frames " + (int)Math.Round(turn / (50f / 60f)), "keyup left", "frames 1");
+    }
+
+    /// <summary>With 19 figures counted as built, builds one more.</summary>
+    static void BuildTheTwentiethFigure()
+    {
+        SetField("builtCount", 19);
+        SetField("prevBuiltCount", 19);
+        AlignAndRelease(Live().First());
     }
 
     [Fact]
@@ -158,9 +168,7 @@ public class GameTests
     public void TheTrialEndsAtTheTwentiethBuiltFigure()
     {
         StartGame(6);
-        SetField("builtCount", 19);
-        SetField("prevBuiltCount", 19);
-        AlignAndRelease(Live().First());
+        BuildTheTwentiethFigure();
         Assert.True(GameControl.gameOver);
         Sim.Run("seconds 3.1");
         Assert.Equal("About", Sim.Scene);
@@ -170,14 +178,10 @@ public class GameTests
     [Fact]
     public void WithTokensTheTwentiethFigureAsksTheLicenceServerToChargeOne()
     {
-        Sim.Start(web: true);
-        UnityEngine.Random.InitState(7);
-        Sim.Run("seconds 7.5");
+        StartGame(7, true);
         UIAbout.koins = 3;
         WebStandIn.ClearLog();
-        SetField("builtCount", 19);
-        SetField("prevBuiltCount", 19);
-        AlignAndRelease(Live().First());
+        BuildTheTwentiethFigure();
         Assert.Contains("/pppelmfhustyeurmnv/PPPCheck.php", WebStandIn.LogHaving("PPPCheck"));
         Sim.Run("seconds 5");
         Assert.False(GameControl.gameOver);
