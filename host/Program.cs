@@ -116,19 +116,22 @@ public static class Program
         return sb.ToString();
     }
 
-    /// <summary>Active objects outside the UI: position, forward direction, velocity and sound.</summary>
+    /// <summary>The scene's name, then its active objects outside the UI: position, forward direction, velocity and sound.</summary>
     public static string Objects()
     {
-        var sb = new StringBuilder();
-        foreach (GameObject go in PlayerLoop.Objects.Where(o => o.activeInHierarchy && o.transform.root.name != "Canvas"))
-        {
-            int depth = 0;
-            for (Transform p = go.transform.parent; p != null; p = p.parent) depth++;
-            sb.Append(new string(' ', depth * 2)).Append($"{go.name} pos={go.transform.position} fwd={go.transform.forward}");
-            if (go.GetComponent<Rigidbody>() is Rigidbody rb && !rb.isKinematic) sb.Append($" velocity={rb.velocity}");
-            if (go.GetComponent<AudioSource>() is AudioSource a && a.isPlaying) sb.Append($" playing={a.clip.name} volume={a.volume:F2}");
-            sb.AppendLine();
-        }
+        var sb = new StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
+        foreach (GameObject go in PlayerLoop.Objects.Where(o => o.transform.parent == null && o.activeSelf && o.name != "Canvas"))
+            Describe(go, 0, sb);
         return sb.ToString();
+    }
+
+    static void Describe(GameObject go, int depth, StringBuilder sb)
+    {
+        sb.Append(new string(' ', depth * 2)).Append($"{go.name} pos={go.transform.position} fwd={go.transform.forward}");
+        if (go.GetComponent<Rigidbody>() is Rigidbody rb && !rb.isKinematic) sb.Append($" velocity={rb.velocity}");
+        if (go.GetComponent<AudioSource>() is AudioSource a && a.isPlaying) sb.Append($" playing={a.clip.name} volume={a.volume:F2}");
+        sb.AppendLine();
+        foreach (Transform child in go.transform)
+            if (child.gameObject.activeSelf) Describe(child.gameObject, depth + 1, sb);
     }
 }
