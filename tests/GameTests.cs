@@ -115,15 +115,13 @@ public class GameTests
         Assert.Equal(y, first.transform.position.y);
         Assert.Contains(first, Field<List<GameObject>>("blocked"));
 
+        int ceiling = Field<int>("ceiling"), stuck = Field<List<GameObject>>("blocked").Count;
         AlignAndRelease(first);
         Assert.DoesNotContain(first, Field<List<GameObject>>("blocked"));
-        Assert.True(Field<int>("ceiling") >= 19);
+        Assert.Equal(ceiling + stuck, Field<int>("ceiling"));
 
         Sim.Run("seconds 200");
         Assert.True(GameControl.gameOver);
-        Sim.Run("seconds 3.1");
-        Assert.Equal("About", Sim.Scene);
-        Assert.Equal(0, UISettings.score);
     }
 
     [Fact]

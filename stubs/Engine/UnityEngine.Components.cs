@@ -26,19 +26,14 @@ namespace UnityEngine
     {
         /// <summary>Each renderer holds its own copy, as Unity's .material gives.</summary>
         public Material material { get; set; } = new Material();
-        public bool enabled { get; set; } = true;
     }
 
     public class MeshRenderer : Renderer { }
-
-    public enum ForceMode { Force, Impulse }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public void WakeUp() { }
 
         /// <summary>A force falling off linearly to zero at the radius, pushing away from the centre.</summary>
@@ -47,19 +42,19 @@ namespace UnityEngine
             Vector3 away = transform.position - position;
             float distance = away.magnitude;
             if (distance > radius) return;
-            velocity += away.normalized * (force * (1f - distance / radius) / mass * Time.deltaTime);
+            velocity += away.normalized * (force * (1f - distance / radius) * Time.deltaTime);
         }
 
         internal void Step()
         {
             if (isKinematic || destroyed || !gameObject.activeInHierarchy) return;
-            if (useGravity) velocity += new Vector3(0, -9.81f, 0) * Time.deltaTime;
+            velocity += new Vector3(0, -9.81f, 0) * Time.deltaTime;
             transform.position += velocity * Time.deltaTime;
         }
     }
 
-    public enum AudioType { UNKNOWN, MPEG, OGGVORBIS, WAV }
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioType { MPEG, OGGVORBIS }
+    public enum AudioDataLoadState { Loaded }
 
     public class AudioClip : Object
     {
@@ -77,16 +72,13 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; }
-        public AudioClip lastOneShot { get; private set; }
 
         public bool isPlaying => playing != null && playing == clip &&
             (loop || playing.length == 0 || Time.time - startedAt < playing.length / Math.Abs(pitch));
 
         public void Play() { playing = clip; startedAt = Time.time; }
         public void Stop() => playing = null;
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) => lastOneShot = c;
-        internal override void OnCreate() { if (playOnAwake && clip != null) Play(); }
+        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
     }
 
     public class ParticleSystem : Component
@@ -106,16 +98,15 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { RGB24, RGBA32 }
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum TextureFormat { RGB24 }
+    public enum ScaleMode { ScaleToFit }
 
     public class Texture : Object { }
 
     public class Texture2D : Texture
     {
         readonly Color[] pixels;
-        public Texture2D(int width, int height) { pixels = new Color[width * height]; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { pixels = new Color[width * height]; }
         // Nothing is rendered, so the screen read back is blank.
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }

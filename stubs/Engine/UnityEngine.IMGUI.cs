@@ -9,15 +9,12 @@ namespace UnityEngine
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
         public float fixedHeight { get; set; }
-        public float fixedWidth { get; set; }
         public GUIStyleState normal { get; set; } = new GUIStyleState();
     }
 
     public class GUISkin : Object
     {
         public GUIStyle label { get; set; } = new GUIStyle();
-        public GUIStyle button { get; set; } = new GUIStyle();
-        public GUIStyle textField { get; set; } = new GUIStyle();
         public GUIStyle verticalScrollbarThumb { get; set; } = new GUIStyle();
     }
 
@@ -26,7 +23,6 @@ namespace UnityEngine
         public static GUISkin skin { get; set; } = new GUISkin();
         public static Matrix4x4 matrix { get; set; }
         public static bool enabled { get; set; } = true;
-        public static Color color { get; set; } = Color.white;
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static bool Button(Rect position, string text) => false;
@@ -39,7 +35,5 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view) => scroll;
         public static void EndScrollView() { }
         public static void SetNextControlName(string name) { }
-        public static void FocusControl(string name) { }
-        public static string GetNameOfFocusedControl() => "";
     }
 }

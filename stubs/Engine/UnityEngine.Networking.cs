@@ -52,12 +52,10 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly byte[] body;
 
-        public string url { get; }
-        public string method { get; }
+        readonly string url, method;
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone => result != Result.InProgress;
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
@@ -72,7 +70,7 @@ namespace UnityEngine.Networking
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
 
         /// <summary>Where a request goes: the web stand-in when WEB_STANDIN_URL is set.</summary>
-        public static string Route(string uri)
+        static string Route(string uri)
         {
             string standin = Environment.GetEnvironmentVariable("WEB_STANDIN_URL");
             if (string.IsNullOrEmpty(standin) || !uri.StartsWith("http")) return uri;
@@ -106,7 +104,7 @@ namespace UnityEngine.Networking
                 request.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
             }
             using HttpResponseMessage response = client.Send(request);
-            responseCode = (long)response.StatusCode;
+            long responseCode = (long)response.StatusCode;
             using var stream = new MemoryStream();
             response.Content.ReadAsStream().CopyTo(stream);
             downloadHandler.data = stream.ToArray();

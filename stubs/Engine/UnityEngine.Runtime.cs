@@ -21,8 +21,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine("Log: " + message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
     }
 
@@ -127,9 +125,6 @@ namespace UnityEngine
             Prefs.TryGetValue(key, out var v) && v.type == 'f' ? float.Parse(v.value, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Prefs.TryGetValue(key, out var v) && v.type == 's' ? v.value : defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => Prefs.Remove(key);
-        public static void DeleteAll() => Prefs.Clear();
 
         public static void Save()
         {
@@ -148,10 +143,8 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Vector3 mouse, mouseDelta;
         static float scroll;
-        public static string[] joysticks = new string[0];
 
         public static bool GetKey(string name) => held.Contains(name);
         public static bool GetKeyDown(string name) => down.Contains(name);
@@ -166,7 +159,8 @@ namespace UnityEngine
         public static bool GetButtonUp(string name) => GetKeyUp(Button(name));
         public static bool anyKeyDown => down.Count > 0;
         public static Vector3 mousePosition => mouse;
-        public static string[] GetJoystickNames() => joysticks;
+        // No pad is connected to this machine.
+        public static string[] GetJoystickNames() => new string[0];
 
         /// <summary>Mouse X/Y follow the mouse's move in the frame, times 0.1 as Unity's default sensitivity.</summary>
         public static float GetAxis(string name) => name switch
@@ -174,7 +168,7 @@ namespace UnityEngine
             "Mouse X" => mouseDelta.x * 0.1f,
             "Mouse Y" => mouseDelta.y * 0.1f,
             "Mouse ScrollWheel" => scroll,
-            _ => axes.TryGetValue(name, out float v) ? v : 0f
+            _ => 0f
         };
 
         public static int touchCount => 0;
@@ -189,9 +183,8 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) => SetKey("mouse " + button, pressed);
         public static void MoveMouse(float x, float y) { mouseDelta += new Vector3(x, y, 0) - mouse; mouse = new Vector3(x, y, 0); }
         public static void Scroll(float amount) => scroll += amount;
-        public static void SetAxis(string name, float value) => axes[name] = value;
 
         internal static void EndFrame() { down.Clear(); up.Clear(); mouseDelta = Vector3.zero; scroll = 0; }
-        internal static void Clear() { EndFrame(); held.Clear(); axes.Clear(); mouse = Vector3.zero; joysticks = new string[0]; }
+        internal static void Clear() { EndFrame(); held.Clear(); mouse = Vector3.zero; }
     }
 }

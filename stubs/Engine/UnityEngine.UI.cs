@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) => listeners.Add(a);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
     }
 
@@ -21,7 +20,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T>> listeners = new List<UnityAction<T>>();
         public void AddListener(UnityAction<T> a) => listeners.Add(a);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T arg) { foreach (UnityAction<T> a in listeners.ToArray()) a(arg); }
     }
 }
@@ -39,10 +37,9 @@ namespace UnityEngine.UI
     public class RawImage : Graphic
     {
         public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-        public Texture texture { get; set; }
     }
 
-    public class Selectable : Behaviour { public bool interactable { get; set; } = true; }
+    public class Selectable : Behaviour { }
 
     public class Button : Selectable
     {
@@ -87,7 +84,6 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         public float size { get; set; } = 1f;
-        public float value { get; set; }
     }
 
     public class Dropdown : Selectable
@@ -107,6 +103,5 @@ namespace UnityEngine.UI
         }
         public void ClearOptions() => options.Clear();
         public void AddOptions(List<string> texts) { foreach (string t in texts) options.Add(new OptionData(t)); }
-        public void RefreshShownValue() { }
     }
 }
