@@ -61,6 +61,8 @@ public static class Program
                 case "mouseup": Input.SetMouseButton(int.Parse(rest), false); break;
                 case "move": Input.MoveMouse(Number(args[0]), Number(args[1])); break;
                 case "scroll": Input.Scroll(Number(rest)); break;
+                case "pad": Input.PlugPad(rest); break;
+                case "axis": Input.SetAxis(rest.Substring(0, rest.LastIndexOf(' ')), Number(args[^1])); break;
                 case "click": Find(rest).SendMessage("OnMouseDown"); break;
                 case "type": Find(args[0]).GetComponent<InputField>().text = rest.Substring(args[0].Length).Trim(); break;
                 case "press": Press(Find(rest)); break;

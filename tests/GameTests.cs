@@ -87,6 +87,33 @@ public class GameTests
     }
 
     [Fact]
+    public void APadTurnsTheCameraWithItsDPadAndStickAndItsAButtonBuildsAndFiresABomb()
+    {
+        Sim.Start();
+        UnityEngine.Random.InitState(5);
+        Sim.Run("pad Gamepad", "seconds 7.5");
+        Sim.Run("keydown joystick 1 button 11", "frames 60", "keyup joystick 1 button 11", "frames 1");
+        Assert.Equal(50f, Camera.main.transform.eulerAngles.y, 1);
+        Sim.Run("axis joystick 1 LX -1", "frames 60", "axis joystick 1 LX 0", "frames 60");
+        Assert.Equal(100f, Camera.main.transform.eulerAngles.y, 1);
+
+        Vector3 f = Live().First().transform.forward;
+        float turn = (((float)(Math.Atan2(f.x, f.z) * 180 / Math.PI) - Camera.main.transform.eulerAngles.y) % 360 + 360) % 360;
+        int score = UISettings.score;
+        Sim.Run("axis joystick 1 LX -1", "frames " + (int)Math.Round(turn / (50f / 60f)), "axis joystick 1 LX 0", "key joystick 1 button 0");
+        Assert.True(UISettings.score > score);
+
+        GameObject bomb = null;
+        for (int i = 0; i < 60 && bomb == null; i++)
+        {
+            Sim.Run("seconds 2");
+            bomb = Figures.FirstOrDefault(b => b && b.activeSelf && b.name == "Bomb(Clone)");
+        }
+        Sim.Run("key joystick 1 button 0", "seconds 1.4");
+        Assert.False(bomb.activeSelf);
+    }
+
+    [Fact]
     public void TheLevelTableFollowsTheScore()
     {
         StartGame(2);

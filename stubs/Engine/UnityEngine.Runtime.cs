@@ -27,8 +27,9 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        /// <summary>Set by a test's or a try's own call; the machine is taken as reachable.</summary>
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>This machine's network at the start: NotReachable when no interface is up. A test's own call may set it.</summary>
+        public static NetworkReachability internetReachability { get; set; } = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable()
+            ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         public static int targetFrameRate { get; set; } = -1;
         public static readonly List<string> openedURLs = new List<string>();
         public static bool quitRequested { get; private set; }
@@ -145,6 +146,8 @@ namespace UnityEngine
         static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
         static Vector3 mouse, mouseDelta;
         static float scroll;
+        static readonly List<string> pads = new List<string>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static bool GetKey(string name) => held.Contains(name);
         public static bool GetKeyDown(string name) => down.Contains(name);
@@ -159,16 +162,17 @@ namespace UnityEngine
         public static bool GetButtonUp(string name) => GetKeyUp(Button(name));
         public static bool anyKeyDown => down.Count > 0;
         public static Vector3 mousePosition => mouse;
-        // No pad is connected to this machine.
-        public static string[] GetJoystickNames() => new string[0];
+        /// <summary>The pads that the host has plugged in.</summary>
+        public static string[] GetJoystickNames() => pads.ToArray();
 
-        /// <summary>Mouse X/Y follow the mouse's move in the frame, times 0.1 as Unity's default sensitivity.</summary>
+        /// <summary>Mouse X/Y follow the mouse's move in the frame, times 0.1 as Unity's default sensitivity;
+        /// a pad's stick axes hold what the host set.</summary>
         public static float GetAxis(string name) => name switch
         {
             "Mouse X" => mouseDelta.x * 0.1f,
             "Mouse Y" => mouseDelta.y * 0.1f,
             "Mouse ScrollWheel" => scroll,
-            _ => 0f
+            _ => axes.GetValueOrDefault(name)
         };
 
         public static int touchCount => 0;
@@ -183,8 +187,10 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) => SetKey("mouse " + button, pressed);
         public static void MoveMouse(float x, float y) { mouseDelta += new Vector3(x, y, 0) - mouse; mouse = new Vector3(x, y, 0); }
         public static void Scroll(float amount) => scroll += amount;
+        public static void PlugPad(string name) => pads.Add(name);
+        public static void SetAxis(string name, float value) => axes[name] = value;
 
         internal static void EndFrame() { down.Clear(); up.Clear(); mouseDelta = Vector3.zero; scroll = 0; }
-        internal static void Clear() { EndFrame(); held.Clear(); mouse = Vector3.zero; }
+        internal static void Clear() { EndFrame(); held.Clear(); mouse = Vector3.zero; pads.Clear(); axes.Clear(); }
     }
 }
