@@ -28,12 +28,28 @@ public class GameTests
     }
 
     /// <summary>Turns the camera with the left arrow onto the figure's forward axis and releases the key.</summary>
-    static void AlignAndRelease(GameObject figure)
+    static void AlignAndRelease(GameObject figure) => Sim.Run("keydown left", "frames " + FramesToAlign(figure), "keyup left", "frames 1");
+
+    /// <summary>The frames that turning left (50 degrees a second) takes to put the camera on the figure's forward axis.</summary>
+    static int FramesToAlign(GameObject figure)
     {
         Vector3 f = figure.transform.forward;
         float target = (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI);
         float turn = ((target - Camera.main.transform.eulerAngles.y) % 360 + 360) % 360;
-        Sim.Run("keydown left", "frames " + (int)Math.Round(turn / (50f / 60f)), "keyup left", "frames 1");
+        return (int)Math.Round(turn / (50f / 60f));
+    }
+
+    /// <summary>Runs the game until a bomb is on screen, for at most two minutes.</summary>
+    static GameObject WaitForBomb()
+    {
+        GameObject bomb = null;
+        for (int i = 0; i < 60 && bomb == null; i++)
+        {
+            Sim.Run("seconds 2");
+            bomb = Figures.FirstOrDefault(f => f && f.activeSelf && f.name == "Bomb(Clone)");
+        }
+        Assert.NotNull(bomb);
+        return bomb;
     }
 
     /// <summary>With 19 figures counted as built, builds one more.</summary>
@@ -51,10 +67,7 @@ public class GameTests
         Sim.Run("seconds 2");
         GameObject figure = Live().First();
         Color before = figure.transform.GetChild(0).GetComponent<MeshRenderer>().material.color;
-        Vector3 f = figure.transform.forward;
-        float target = (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI);
-        float turn = ((target - Camera.main.transform.eulerAngles.y) % 360 + 360) % 360;
-        Sim.Run("keydown left", "frames " + (int)Math.Round(turn / (50f / 60f)));
+        Sim.Run("keydown left", "frames " + FramesToAlign(figure));
         Assert.NotEqual(before, figure.transform.GetChild(0).GetComponent<MeshRenderer>().material.color);
         Assert.Contains("GameControl pos=(0.00, 0.00, 0.00) fwd=(0.00, 0.00, 1.00) playing=beep volume=1.00", Sim.Run("objects"));
         Sim.Run("keyup left", "frames 1");
@@ -97,18 +110,11 @@ public class GameTests
         Sim.Run("axis joystick 1 LX -1", "frames 60", "axis joystick 1 LX 0", "frames 60");
         Assert.Equal(100f, Camera.main.transform.eulerAngles.y, 1);
 
-        Vector3 f = Live().First().transform.forward;
-        float turn = (((float)(Math.Atan2(f.x, f.z) * 180 / Math.PI) - Camera.main.transform.eulerAngles.y) % 360 + 360) % 360;
         int score = UISettings.score;
-        Sim.Run("axis joystick 1 LX -1", "frames " + (int)Math.Round(turn / (50f / 60f)), "axis joystick 1 LX 0", "key joystick 1 button 0");
+        Sim.Run("axis joystick 1 LX -1", "frames " + FramesToAlign(Live().First()), "axis joystick 1 LX 0", "key joystick 1 button 0");
         Assert.True(UISettings.score > score);
 
-        GameObject bomb = null;
-        for (int i = 0; i < 60 && bomb == null; i++)
-        {
-            Sim.Run("seconds 2");
-            bomb = Figures.FirstOrDefault(b => b && b.activeSelf && b.name == "Bomb(Clone)");
-        }
+        GameObject bomb = WaitForBomb();
         Sim.Run("key joystick 1 button 0", "seconds 1.4");
         Assert.False(bomb.activeSelf);
     }
@@ -172,13 +178,7 @@ public class GameTests
     public void AClickedBombClearsTheFiguresWithinEightUnits()
     {
         StartGame(5);
-        GameObject bomb = null;
-        for (int i = 0; i < 60 && bomb == null; i++)
-        {
-            Sim.Run("seconds 2");
-            bomb = Figures.FirstOrDefault(f => f && f.activeSelf && f.name == "Bomb(Clone)");
-        }
-        Assert.NotNull(bomb);
+        GameObject bomb = WaitForBomb();
         var near = Live().Where(f => (f.transform.position - bomb.transform.position).magnitude <= 8).ToList();
         var far = Live().Where(f => (f.transform.position - bomb.transform.position).magnitude > 8).ToList();
         Sim.Run("click Bomb(Clone)", "frames 1");
