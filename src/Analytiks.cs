@@ -153,15 +153,15 @@ public class Analytiks: MonoBehaviour {
 		if (Application.platform==RuntimePlatform.Android) { theplatform = "Android" ;}
 		
 		// Date and time are later cut by position: date from characters 0 to 9 and time from 11 to
-		// 18, so the current culture must format dates that way or Substring can throw.
-		logDate = System.DateTime.Now.ToString();
+		// 18, which is where the invariant culture puts them ("MM/dd/yyyy HH:mm:ss").
+		logDate = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		timeZone = (System.DateTime.Now - System.DateTime.UtcNow).ToString().PadRight(9, '.').Substring(0,9);
 		if(timeZone[8].ToString() == "."){
 			timeZone = timeZone.Substring(0,8);
 		}
 		
-		// With no queue file the event goes alone; only on failure is it written as the first
-		// pipe-separated line of a new file.
+		// With no queue file the event goes alone; only on failure is it written as a
+		// pipe-separated line of the queue file, which another event may have started meanwhile.
 		if (!System.IO.File.Exists (filename)) {
 			
 			WWWForm form = new WWWForm();
@@ -190,7 +190,7 @@ public class Analytiks: MonoBehaviour {
 					// Fields follow the same order as the single-event form, each ending in '|',
 					// so the server can split the batch text.
 					filecontents2 = gameName + "|" + theplatform + "|" + PlayIntroSound.gameversion + "|" + logDate.Substring (0, 10) + "|" + logDate.Substring (11, 8) + "|" + timeZone + "|" + scene + "|" + ev + "|" + runs.ToString () + "|" + session.ToString () + "|" + totalsessions.ToString () + "|" + SystemInfo.operatingSystem + "|" + LanguageManager.langNames[UISettings.defaultLanguage] + "|" + SystemInfo.deviceType.ToString () + "|" + SystemInfo.deviceUniqueIdentifier + "|" + UIAbout.appStore.ToString () + "|";
-					System.IO.File.WriteAllText(filename, filecontents2);
+					System.IO.File.AppendAllText(filename, (System.IO.File.Exists(filename) ? "\n" : "") + filecontents2);
 				}
 			}
 		} else{
@@ -210,9 +210,9 @@ public class Analytiks: MonoBehaviour {
 
 			using (UnityWebRequest logPost = UnityWebRequest.Post(url2, form)) {
 				yield return logPost.SendWebRequest();
-				// The file is removed only after a successful batch post; otherwise it stays and
-				// grows by one line each event.
-				if (logPost.result != UnityWebRequest.Result.ConnectionError && logPost.result != UnityWebRequest.Result.ProtocolError) {
+				// The file is removed only after a successful batch post, and only when no event was
+				// added to it meanwhile; otherwise it stays and grows by one line each event.
+				if (logPost.result != UnityWebRequest.Result.ConnectionError && logPost.result != UnityWebRequest.Result.ProtocolError && System.IO.File.Exists(filename) && System.IO.File.ReadAllText(filename) == filecontents2) {
 					System.IO.File.Delete(filename);          
 				}
 			}

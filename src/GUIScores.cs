@@ -96,6 +96,7 @@ public class GUIScores : MonoBehaviour
                 yield return new WaitForSeconds(1.0f);
                 StartCoroutine(getScores());
             }
+            hs_post.Dispose();
         } else {
             if (valid.isNetworkError || valid.isHttpError) {
                 errormsg = LanguageManager.GetText("ScoresInternetToPost");
@@ -121,9 +122,11 @@ public class GUIScores : MonoBehaviour
             puntajes = hs_get.downloadHandler.text;
             lines = puntajes.Split("\n"[0]);
             linecount = lines.Length-1;
-            words = lines[linecount-1].Split(" "[0]);
-            int lastnum = words.Length-1;
-            lastscore = Int32.Parse(words[lastnum]);
+            if (linecount>0) {
+                words = lines[linecount-1].Split(" "[0]);
+                int lastnum = words.Length-1;
+                lastscore = Int32.Parse(words[lastnum]);
+            }
             if (lines.Length>9 && lines[9]!="")
                 secondscore = Int32.Parse(lines[9].Split(" "[0])[lines[9].Split(" "[0]).Length-1]);
             if (lines.Length>1) {
@@ -135,7 +138,7 @@ public class GUIScores : MonoBehaviour
                     words = lines[i].Split(" "[0]);
                     numberlist = numberlist+"\n\n"+words[0];
                     playerlist = playerlist+"\n\n"+lines[i].Substring(words[0].Length,lines[i].Length-words[words.Length-1].Length-words[0].Length);
-                    playerlist = playerlist.Substring(0,playerlist.Length-words[0].Length);
+                    playerlist = playerlist.Substring(0,playerlist.Length-1);
                     scorelist = scorelist+"\n\n"+String.Format("{0:n0}", Int32.Parse(words[words.Length-1]));
                 }
                 numberlist = numberlist.Substring(1);

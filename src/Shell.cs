@@ -22,14 +22,17 @@ public class Shell
     }
 
     /// <summary>
-    /// Reads all output before waiting, so the child does not block on a full output pipe. Only
-    /// standard output is returned.
+    /// Reads all output before waiting, and drains the error stream meanwhile, so the child does not
+    /// block on a full pipe. Only standard output is returned.
     /// </summary>
     public static string shell(string filename, string arguments)
     {
-        Process p = shellp(filename, arguments);
-        string res = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return res;
+        using (Process p = shellp(filename, arguments))
+        {
+            p.BeginErrorReadLine();
+            string res = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return res;
+        }
     }
 }

@@ -287,8 +287,11 @@ public class UIScores : MonoBehaviour
             linecount = lines.Length - 1;
 
             //Get the last score and second score to see if the player has a score that could be listed above the top 10 scores ( to post the new score without entering a name )
-            words = lines[linecount - 1].Split(" "[0]);
-            lastscore = int.Parse(words[words.Length - 1]);
+            if (linecount > 0)
+            {
+                words = lines[linecount - 1].Split(" "[0]);
+                lastscore = int.Parse(words[words.Length - 1]);
+            }
 
             if (lines.Length > 9 && !String.IsNullOrEmpty(lines[9]))
             {

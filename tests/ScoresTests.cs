@@ -51,6 +51,17 @@ public class ScoresTests
     }
 
     [Fact]
+    public void AnEmptyGlobalListLoadsWithoutAnError()
+    {
+        Sim.Start();
+        Sim.Run("seconds 8");
+        Environment.SetEnvironmentVariable("WEB_STANDIN_URL", FakeServer.Serve(path => ""));
+        string output = Sim.Run("press ButtonScores", "frames 10", "show");
+        Assert.Contains("text TextScoreTitle [MiddleCenter]: Top 100 Scores", output);
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
     public void PostingChecksTheNameWithTheForum()
     {
         OpenScoresAfterAGame(100, unlocked: true);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,8 +11,12 @@ public class ServicesTests
     public void TheSplashAndTheGameTalkToTheWebStandIn()
     {
         Sim.Start(web: true);
-        Sim.Run("seconds 5");
+        // A machine whose culture writes dates its own way: the date and time still go as MM/dd/yyyy and HH:mm:ss.
+        CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+        try { Sim.Run("seconds 5"); }
+        finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
         string log = WebStandIn.LogHaving("mayorversion.txt");
+        Assert.Matches("/analytics/addevent.php .*&date=\\d\\d/\\d\\d/\\d{4}&time=\\d\\d:\\d\\d:\\d\\d&", log);
         Assert.Contains("POST www.studio.example /analytics/adddevice.php uniqueid=" + SystemInfo.deviceUniqueIdentifier, log);
         Assert.Contains("POST www.studio.example /analytics/addevent.php game=Perspectrip&platform=Linux&version=2.0.0.0", log);
         Assert.Contains("&scene=Splash&event=Start Game&run=0&session=1&", log);
@@ -89,10 +94,11 @@ public class ServicesTests
         Assert.Contains("button ButtonDownload: Download New Version", Sim.Run("seconds 3", "show"));
         string opened = Path.Combine(Sim.Home, "opened.txt");
         string browser = Path.Combine(Sim.Home, "browser.sh");
-        File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+        // The browser also writes more to its error stream than a pipe holds.
+        File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > " + opened + "\nyes warning | head -c 200000 >&2\n");
         File.SetUnixFileMode(browser, UnixFileMode.UserRead | UnixFileMode.UserExecute);
         Environment.SetEnvironmentVariable("BROWSER", browser);
-        try { Sim.Run("press ButtonDownload"); }
+        try { Assert.True(System.Threading.Tasks.Task.Run(() => Sim.Run("press ButtonDownload")).Wait(TimeSpan.FromSeconds(20)), "the game waits on xdg-open"); }
         finally { Environment.SetEnvironmentVariable("BROWSER", null); }
         Assert.Equal("https://www.game-downloads.example/Perspectrip/downloads/Linux/Perspectrip.zip\n", File.ReadAllText(opened));
     }

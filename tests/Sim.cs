@@ -102,3 +102,31 @@ public static class WebStandIn
         url = "http://127.0.0.1:" + port;
     }
 }
+
+/// <summary>A web server of the test's own, for answers the web stand-in never gives: each request's
+/// path goes to answer, and a null answer is a 404.</summary>
+public static class FakeServer
+{
+    public static string Serve(Func<string, string> answer)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var listener = new HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext ctx = listener.GetContext();
+                string body = answer(ctx.Request.Url.AbsolutePath);
+                if (body == null) ctx.Response.StatusCode = 404;
+                else { byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body); ctx.Response.OutputStream.Write(bytes, 0, bytes.Length); }
+                ctx.Response.Close();
+            }
+        });
+        return "http://127.0.0.1:" + port;
+    }
+}
