@@ -143,9 +143,8 @@ public class RadioStation : MonoBehaviour
         {
             offline = true;
         }
-        // This overrides the result above: offline ends up true exactly when the device is not
-        // reachable via local area network.
-        if (Application.internetReachability != NetworkReachability.ReachableViaLocalAreaNetwork)
+        // Offline stays true when the fetch failed or timed out, and becomes true with no network.
+        if (offline || Application.internetReachability == NetworkReachability.NotReachable)
         {
             offline = true;
         }
@@ -211,7 +210,7 @@ public class RadioStation : MonoBehaviour
         {
             status = "failed";
             urlsongs.Dispose();
-            yield return null;
+            yield break;
         }
         else
         {
@@ -225,7 +224,7 @@ public class RadioStation : MonoBehaviour
         {
             status = "failed";
             getsongs.Dispose();
-            yield return null;
+            yield break;
         }
         else
         {
@@ -263,14 +262,15 @@ public class RadioStation : MonoBehaviour
                 {
                     status = "failed";
                     getsongs.Dispose();
-                    yield return null;
+                    yield break;
                 }
+                getsongs.Dispose();
             }
             else
             {
                 status = "failed";
-                www.Dispose();
-                yield return null;
+                www?.Dispose();
+                yield break;
             }
         }
         //split songs, get one song with name
@@ -298,16 +298,21 @@ public class RadioStation : MonoBehaviour
             yield return null;
         }
         playedSongs.Add(songline);
-        // Once every line has been played, the history is cleared so a new round can begin.
-        if (allsongs.Length == playedSongs.Count)
+        // Once every line that can play has been played (offline, only the cached ones can), the
+        // history is cleared so a new round can begin.
+        if (Array.TrueForAll(allsongs, line => played(line) || (offline && !File.Exists(songspath + separator + line.Split(',')[0].Replace(" ", "") + ext))))
         {
             playedSongs.Clear();
         }
         song = songinfo[0];
 
-        if (songinfo.Length < 2)
+        // A line without all three fields (such as the blank one after a last newline) is skipped
+        // for another pick.
+        if (songinfo.Length < 3)
         {
             yield return null;
+            StartCoroutine(GetNewSong());
+            yield break;
         }
         tduration = int.Parse(songinfo[2]);
 
@@ -329,6 +334,12 @@ public class RadioStation : MonoBehaviour
             if (www.result != UnityWebRequest.Result.ConnectionError && www.result != UnityWebRequest.Result.ProtocolError)
             {
                 File.WriteAllBytes(songspath + separator + songfilename, bytes); // store entire file locally
+            }
+            else
+            {
+                status = "failed";
+                www.Dispose();
+                yield break;
             }
         }
         else //2 we already have the file, so just load it locally

@@ -57,6 +57,59 @@ public class ServicesTests
         Assert.False(File.Exists(Sim.Documents("Songs", "Temp.ogg")));
     }
 
+    /// <summary>The distinct clips the music loads in the given seconds, and what the run printed.</summary>
+    static (int clips, string output) Listen(int seconds)
+    {
+        var clips = new System.Collections.Generic.HashSet<AudioClip>();
+        AudioClip blank = Sim.Find<AudioSource>("RadioStation").clip;
+        string output = "";
+        for (int i = 0; i < seconds; i++)
+        {
+            output += Sim.Run("seconds 1");
+            AudioClip clip = Sim.Find<AudioSource>("RadioStation").clip;
+            if (clip != blank) clips.Add(clip);
+        }
+        return (clips.Count, output);
+    }
+
+    [Fact]
+    public void TheMusicSkipsBlankListLinesAndPlaysTheCachedSongsWhenTheListCannotBeFetched()
+    {
+        // Offline on a new machine: no list is kept, so there is no music and no error.
+        Sim.Start();
+        Application.internetReachability = NetworkReachability.NotReachable;
+        var heard = Listen(14);
+        Assert.Equal(0, heard.clips);
+        Assert.DoesNotContain("Exception", heard.output);
+
+        // A list whose last line ends in a newline: the blank line after it is never played.
+        Sim.Start();
+        Environment.SetEnvironmentVariable("WEB_STANDIN_URL", FakeServer.Serve(path =>
+            path.EndsWith("tripurl.txt") ? "https://www.radio-host.example/audio/songs/" : path.EndsWith("tripsongs.txt") ? "Song,x,2\n" : path.EndsWith("Song.ogg") ? "ogg" : null));
+        heard = Listen(30);
+        Assert.True(heard.clips >= 3, heard.clips + " clips");
+        Assert.DoesNotContain("Exception", heard.output);
+
+        // The list can't be fetched on a network, and two of its three songs are kept: those two play in turn.
+        Sim.Start();
+        Environment.SetEnvironmentVariable("WEB_STANDIN_URL", "http://127.0.0.1:1");
+        Directory.CreateDirectory(Sim.Documents("Songs"));
+        File.WriteAllText(Sim.Documents("Songs", "songs.txt"), "A,x,2\nB,x,2\nC,x,2");
+        File.WriteAllText(Sim.Documents("Songs", "A.ogg"), "a");
+        File.WriteAllText(Sim.Documents("Songs", "B.ogg"), "b");
+        heard = Listen(40);
+        Assert.True(heard.clips >= 4, heard.clips + " clips");
+        Assert.DoesNotContain("Exception", heard.output);
+
+        // A song that can't be downloaded ends the music without an error.
+        Sim.Start();
+        Environment.SetEnvironmentVariable("WEB_STANDIN_URL", FakeServer.Serve(path =>
+            path.EndsWith("tripurl.txt") ? "https://www.radio-host.example/audio/songs/" : path.EndsWith("tripsongs.txt") ? "Gone,x,2" : null));
+        heard = Listen(20);
+        Assert.Equal(0, heard.clips);
+        Assert.DoesNotContain("Exception", heard.output);
+    }
+
     [Fact]
     public void AnalyticsReportsTheDeviceOnceAndQueuesEventsWhileTheServerIsAway()
     {

@@ -32,9 +32,11 @@ namespace UnityEngine.Networking
     public class DownloadHandlerAudioClip : DownloadHandler
     {
         internal AudioClip clip;
-        /// <summary>The clip's length is not known without decoding: it streams until stopped.</summary>
-        public static AudioClip GetContent(UnityWebRequest www) =>
-            ((DownloadHandlerAudioClip)www.downloadHandler).clip;
+        /// <summary>The clip's length is not known without decoding: it streams until stopped. A
+        /// request that did not succeed has no clip.</summary>
+        public static AudioClip GetContent(UnityWebRequest www) => www.result == UnityWebRequest.Result.Success
+            ? ((DownloadHandlerAudioClip)www.downloadHandler).clip
+            : throw new InvalidOperationException("no content: the request did not succeed");
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
