@@ -10,11 +10,12 @@ public class GUINavegation : MonoBehaviour
     int maxwidth = 0;
     int maxheight = 0;
     bool isMobile;
+    bool quitCancelled;
 
 
     void Start() {
         if (SceneManager.GetActiveScene().name!="Game") Cursor.visible = true;
-        Analytiks.LogEvent("Load Scene");
+        StartCoroutine(Analytiks.LogEvent("Load Scene"));
         if (SceneManager.GetActiveScene().name=="Game") {
             Analytiks.session++;
             Analytiks.totalsessions++;
@@ -74,8 +75,11 @@ public class GUINavegation : MonoBehaviour
 
 
     void OnApplicationQuit() {
+        // Only the first quit is cancelled, to log it and save; the Quit that SavePrefs asks for goes through.
+        if (quitCancelled) return;
+        quitCancelled = true;
         Application.CancelQuit();
-        Analytiks.LogEvent("Quit Game");
+        StartCoroutine(Analytiks.LogEvent("Quit Game"));
         SavePrefs(true);
     }
 

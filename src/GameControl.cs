@@ -344,7 +344,7 @@ public class GameControl : MonoBehaviour {
 							figtype = figtype.Replace("(PowerUp)", ""); // Vemos el tipo de la figura normal
 							// Eliminamos todas las figs que sean del mismo tipo
 							for (int w=0; w < figsqty; w++)
-								if(figures[w] && figures[w].activeSelf && figures[w].name.Contains(figtype) && figures[w] != figures[i] ){
+								if(figures[w] && figures[w].activeSelf && !built[w] && figures[w].name.Contains(figtype) && figures[w] != figures[i] ){
 									// Las marcamos como construidas
 									built[w] = true;
 
@@ -383,7 +383,7 @@ public class GameControl : MonoBehaviour {
 
 			for (int i=0; i < figsqty; i++) {
 				// Vemos cuales figs estan a un rango de 8 unidades de distancia
-				if(figures[i] && figures[i].activeSelf && figures[i] != pivot){
+				if(figures[i] && figures[i].activeSelf && !built[i] && figures[i] != pivot){
 					// Every active figure within 8 units of the bomb is cleared and scored.
 					if((pivot.transform.position - figures[i].transform.position).magnitude <= 8){
 						// Las marcamos como construidas

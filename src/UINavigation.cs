@@ -21,6 +21,7 @@ public class UINavigation : MonoBehaviour
     private bool loadedScene;
     private Color[] prevPixels = new Color[0];
     private float sizeScroll = 0.3f;
+    private bool quitCancelled;
 
     // Start is called before the first frame update
     void Start()
@@ -70,7 +71,7 @@ public class UINavigation : MonoBehaviour
             {
                 if (sceneName == "Game")
                 {
-                    Texture2D texture = new Texture2D(512, 512, TextureFormat.RGB24, false);
+                    Texture2D texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
                     texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
                     texture.Apply();
                     Color[] currentPixels = texture.GetPixels(0);
@@ -200,6 +201,12 @@ public class UINavigation : MonoBehaviour
 
     void OnApplicationQuit()
     {
+        // Only the first quit is cancelled, to log it and save; the Quit that SavePrefs asks for goes through.
+        if (quitCancelled)
+        {
+            return;
+        }
+        quitCancelled = true;
         Application.CancelQuit();
 
         StartCoroutine(Analytiks.LogEvent("Quit Game"));
