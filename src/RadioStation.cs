@@ -143,14 +143,10 @@ public class RadioStation : MonoBehaviour
         {
             offline = true;
         }
-        // Offline stays true when the fetch failed or timed out, and becomes true with no network.
-        if (offline || Application.internetReachability == NetworkReachability.NotReachable)
+        // With no network at all the player is offline too, whatever the fetch gave.
+        if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             offline = true;
-        }
-        else
-        {
-            offline = false;
         }
 
         StartCoroutine(GetNewSong());

@@ -85,10 +85,7 @@ public static class WebStandIn
 
     static void Launch()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FakeServer.FreePort();
         string dir = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(dir, "stubs", "WebServers"))) dir = Path.GetDirectoryName(dir);
         string dll = Path.Combine(dir, "stubs", "WebServers", "bin", "Debug", "net10.0", "WebServers.dll");
@@ -107,12 +104,18 @@ public static class WebStandIn
 /// path goes to answer, and a null answer is a 404.</summary>
 public static class FakeServer
 {
-    public static string Serve(Func<string, string> answer)
+    public static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+        return port;
+    }
+
+    public static string Serve(Func<string, string> answer)
+    {
+        int port = FreePort();
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
