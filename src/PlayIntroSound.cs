@@ -478,7 +478,7 @@ public class PlayIntroSound : MonoBehaviour
 			SceneManager.LoadScene("Game");
 		}
 
-        UpdatetInterface();
+        UpdateInterface();
 	}
     
     public void InitInterface()
@@ -487,7 +487,7 @@ public class PlayIntroSound : MonoBehaviour
         buttonDownload.gameObject.SetActive(false);
     }
     
-    public void UpdatetInterface()
+    public void UpdateInterface()
     {
         
         if(!string.IsNullOrEmpty(messageString))

@@ -42,7 +42,7 @@ public class UINavigation : MonoBehaviour
             isMobile = true; // Activar en compilacion de dispositivo movil
         }
 
-        SetLanguageButttons();
+        SetLanguageButtons();
         InitializeInterfaz();
         loadedScene = true;
 
@@ -120,7 +120,7 @@ public class UINavigation : MonoBehaviour
     {
         if (sceneName == "Settings")
         {
-            SetLanguageButttons();
+            SetLanguageButtons();
         }
     }
 
@@ -137,7 +137,7 @@ public class UINavigation : MonoBehaviour
         buttonAbout.GetComponentInChildren<Text>().color = (sceneName == "About") ? Color.black : Color.white;
     }
 
-    private void SetLanguageButttons()
+    private void SetLanguageButtons()
     {
         if (changeLanguage || (sceneName!="Settings"))
         {
