@@ -178,10 +178,9 @@ public class Analytiks: MonoBehaviour {
             form.AddField("totalsessions", totalsessions);
             form.AddField("osversion", SystemInfo.operatingSystem);
 			form.AddField("language", LanguageManager.langNames[UISettings.defaultLanguage]);
-			form.AddField("devicetype", SystemInfo.deviceType.ToString() ?? "");
+			form.AddField("devicetype", SystemInfo.deviceType.ToString());
 			form.AddField("uniqueid", SystemInfo.deviceUniqueIdentifier);
-			string store = UIAbout.appStore.ToString();
-			form.AddField("store", store);
+			form.AddField("store", UIAbout.appStore.ToString());
 			form.AddField("hash", hash);
 			
 			using (UnityWebRequest logPost = UnityWebRequest.Post(url, form)) {

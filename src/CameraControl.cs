@@ -27,7 +27,7 @@ public class CameraControl : MonoBehaviour {
 		
 		if (UISettings.relaxMode) {
 			targetHeight = 0.0f;
-			GetComponent<Camera> ().pixelRect = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
+			GetComponent<Camera> ().pixelRect = new Rect (0f, 0f, Screen.width, Screen.height);
 		} else {
 			targetHeight = -20f;
 		}

@@ -124,8 +124,7 @@ public class GUIScores : MonoBehaviour
             linecount = lines.Length-1;
             if (linecount>0) {
                 words = lines[linecount-1].Split(" "[0]);
-                int lastnum = words.Length-1;
-                lastscore = Int32.Parse(words[lastnum]);
+                lastscore = Int32.Parse(words[words.Length-1]);
             }
             if (lines.Length>9 && lines[9]!="")
                 secondscore = Int32.Parse(lines[9].Split(" "[0])[lines[9].Split(" "[0]).Length-1]);

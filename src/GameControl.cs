@@ -152,8 +152,8 @@ public class GameControl : MonoBehaviour {
 		// Creacion de la bomba: solo una a la vez y nunca en relaxMode
 		if(Random.Range(0, 10) == 5 && !bombOn && !relaxMode)
 		{
-			if(lowPoly) figures[figNum] = (GameObject)Instantiate(bombLP);
-			else figures[figNum] = (GameObject)Instantiate(bombHP);
+			if(lowPoly) figures[figNum] = Instantiate(bombLP);
+			else figures[figNum] = Instantiate(bombHP);
 
 			bombOn = true;
 			// A fignum of -1 marks a bomb. The input loop skips these, and AnimateVanish explodes
@@ -166,8 +166,8 @@ public class GameControl : MonoBehaviour {
 			if(lowPoly) chosenFig = Random.Range(0, figsLP.Length);
 			else chosenFig = Random.Range(0, figsHP.Length);
 
-			if(lowPoly) figures[figNum] = (GameObject)Instantiate(figsLP[chosenFig]);
-			else figures[figNum] = (GameObject)Instantiate(figsHP[chosenFig]);
+			if(lowPoly) figures[figNum] = Instantiate(figsLP[chosenFig]);
+			else figures[figNum] = Instantiate(figsHP[chosenFig]);
 				
 			fignums[figNum] = chosenFig;
 

@@ -111,10 +111,9 @@ public class PlayIntroSound : MonoBehaviour
 		Analytiks.totalsessions = PlayerPrefs.GetInt("TotalSessions",0);
 
 		int defL = 0;
-		SystemLanguage gameLanguage = Application.systemLanguage;
-		string cadena = gameLanguage.ToString();
-		for (int i =0; i<12; i++) {
-			if (LanguageManager.langNames[i]== cadena) {
+		string systemLanguage = Application.systemLanguage.ToString();
+		for (int i =0; i<LanguageManager.langNames.Length; i++) {
+			if (LanguageManager.langNames[i]== systemLanguage) {
 				defL = i;
 			}
 		}

@@ -418,7 +418,7 @@ public class UIScores : MonoBehaviour
             panelListScoreLocal.gameObject.SetActive(false);
             panelRegisterScore.gameObject.SetActive(true);
 
-            HelperUI.TextControl(textScoreEnterName, LanguageManager.GetText("ScoresEnterName").ToString(), TextAnchor.MiddleCenter, false);
+            HelperUI.TextControl(textScoreEnterName, LanguageManager.GetText("ScoresEnterName"), TextAnchor.MiddleCenter, false);
             HelperUI.ButtonControl(buttonPost.GetComponent<Button>(), LanguageManager.GetText("Post"), TextAnchor.MiddleCenter, false);
             HelperUI.ButtonControl(buttonRegister.GetComponent<Button>(), LanguageManager.GetText("Register"), TextAnchor.MiddleCenter, false);
         } else
