@@ -366,7 +366,7 @@ public class RadioStation : MonoBehaviour
     /// <summary>
     /// Compares whole list lines, not just song names.
     /// </summary>
-    private bool played(string songnumber)
+    private bool played(string songline)
     {
         bool isplayed = false;
         if (playedSongs == null)
@@ -375,7 +375,7 @@ public class RadioStation : MonoBehaviour
         }
         for (int i = 0; i < playedSongs.Count; i++)
         {
-            if (playedSongs[i] == songnumber)
+            if (playedSongs[i] == songline)
             {
                 isplayed = true;
             }

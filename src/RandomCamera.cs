@@ -19,7 +19,7 @@ public class RandomCamera : MonoBehaviour
     private float _speed;
     private Transform[] markers = new Transform[4];
     private Vector3[] path = new Vector3[4];
-    private float boundary = 0.6666667f;
+    private float boundary = 2f / 3f;
     private bool godown = false;
 
     private UnityStandardAssets.ImageEffects.Bloom myBloom;
@@ -38,10 +38,10 @@ public class RandomCamera : MonoBehaviour
                 path[i] = RandomPoint();
             }
             
-            GameObject gameObject = new GameObject();
-            gameObject.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
-            gameObject.transform.position = path[i];
-            markers[i] = gameObject.transform;
+            GameObject marker = new GameObject();
+            marker.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+            marker.transform.position = path[i];
+            markers[i] = marker.transform;
         }
         GetPathLength();
         // _speed is the fraction of the path covered per second. For example, speed 2 over a path
